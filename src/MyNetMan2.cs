@@ -5,8 +5,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.Networking.Match;
 using UnityEngine.Networking.NetworkSystem;
-using UnityEngine.SceneManagement;
-using UnityEngine.Events;
 
 
 /// <summary>
@@ -300,6 +298,7 @@ public class MyNetMan2 : MonoBehaviour {
         NetworkServer.RegisterHandler(MsgType.Disconnect, OnServerDisconnectInternal);
         NetworkServer.RegisterHandler(MsgType.Ready, OnServerReadyMessageInternal);
         NetworkServer.RegisterHandler(MsgType.AddPlayer, OnServerAddPlayerMessageInternal);
+        NetworkServer.RegisterHandler(MsgType.RemovePlayer, OnServerRemovePlayerMessageInternal);
     }
 
     internal void RegisterClientMessages(NetworkClient client)
@@ -417,6 +416,9 @@ public class MyNetMan2 : MonoBehaviour {
 
     public Transform GetStartPosition()
     {
+        if (s_StartPositions.Count == 0)
+            foreach (var startPosition in FindObjectsOfType<NetworkStartPosition>()) s_StartPositions.Add(startPosition.transform);
+
         // first remove any dead transforms
         if (s_StartPositions.Count > 0)
         {
@@ -692,6 +694,7 @@ public class MyNetMan2 : MonoBehaviour {
 
     void Update()
     {
+        UpdateScene();
     }
 
     /// <summary>

@@ -35,12 +35,16 @@ public class SlotDisplay : NetworkBehaviour {
 
     [SyncVar]
     public string northDisplayText = string.Empty;
+    public string NetworknorthDisplayText { get { return northDisplayText; } set { northDisplayText = value; } }
     [SyncVar]
     public string southDisplayText = string.Empty;
+    public string NetworksouthDisplayText { get { return southDisplayText; } set { southDisplayText = value; } }
     [SyncVar]
     public string eastDisplayText = string.Empty;
+    public string NetworkeastDisplayText { get { return eastDisplayText; } set { eastDisplayText = value; } }
     [SyncVar]
     public string westDisplayText = string.Empty;
+    public string NetworkwestDisplayText { get { return westDisplayText; } set { westDisplayText = value; } }
 
     [SerializeField]
     string localNorthDisplayText;
