@@ -33,6 +33,12 @@ public abstract class Scene
         return go;
     }
 
+    /// <summary>What the inspector would hold in a private [SerializeField] field.</summary>
+    protected static void Serialized(object target, string field, object value)
+    {
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+    }
+
     protected static T Add<T>(string name, string tag = "Untagged") where T : Component
     {
         return Make(name, tag).AddComponent<T>();
