@@ -416,9 +416,6 @@ public class MyNetMan2 : MonoBehaviour {
 
     public Transform GetStartPosition()
     {
-        if (s_StartPositions.Count == 0)
-            foreach (var startPosition in FindObjectsOfType<NetworkStartPosition>()) s_StartPositions.Add(startPosition.transform);
-
         // first remove any dead transforms
         if (s_StartPositions.Count > 0)
         {
@@ -430,6 +427,8 @@ public class MyNetMan2 : MonoBehaviour {
                     s_StartPositions.RemoveAt(i);
             }
         }
+        if (s_StartPositions.Count == 0)
+            foreach (var startPosition in FindObjectsOfType<NetworkStartPosition>()) s_StartPositions.Add(startPosition.transform);
 
         if (m_PlayerSpawnMethod == PlayerSpawnMethod.Random && s_StartPositions.Count > 0)
         {

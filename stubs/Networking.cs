@@ -153,7 +153,7 @@ namespace UnityEngine.Networking
 
     public static class NetworkServer
     {
-        internal static List<NetworkConnection> connections = new List<NetworkConnection>();
+        public static List<NetworkConnection> connections = new List<NetworkConnection>();
         static HashSet<int> ports = new HashSet<int>();
         static Dictionary<short, NetworkMessageDelegate> handlers = new Dictionary<short, NetworkMessageDelegate>();
         public static bool sendPeerInfo;

@@ -57,7 +57,7 @@ public class SlotTests : Scene
         Assert.Equal("west", input.GetZone());
     }
 
-    static SlotDisplay Display()
+    internal static SlotDisplay Display()
     {
         var display = Add<SlotDisplay>("SlotDisplay");
         foreach (var f in typeof(SlotDisplay).GetFields())

@@ -67,7 +67,12 @@ namespace UnityEngine
 
         public bool activeSelf { get { return active; } }
         public bool activeInHierarchy { get { return active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
-        public void SetActive(bool value) { active = value; }
+        public void SetActive(bool value)
+        {
+            active = value;
+            if (inScene && activeInHierarchy)
+                foreach (MonoBehaviour b in GetComponentsInChildren<MonoBehaviour>()) PlayerLoop.Wake(b);
+        }
 
         public Component GetComponent(Type type) { return components.FirstOrDefault(c => c && type.IsInstanceOfType(c)); }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
@@ -99,7 +104,7 @@ namespace UnityEngine
             if (c is MonoBehaviour) PlayerLoop.SerializedDefaults(c);
             c.Attach(this);
             components.Add(c);
-            if (inScene && activeInHierarchy) PlayerLoop.Send(c, "Awake");
+            if (inScene && activeInHierarchy) PlayerLoop.Wake(c);
             return c;
         }
 
@@ -136,7 +141,7 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        internal bool started;
+        internal bool awoken, started;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {

@@ -18,7 +18,7 @@ namespace UnityEngine
         internal static List<Timer> invokes = new List<Timer>();
         internal static int frame;
         static List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
-        static List<KeyValuePair<string, AsyncOperation>> loads = new List<KeyValuePair<string, AsyncOperation>>();
+        static List<KeyValuePair<int, KeyValuePair<string, AsyncOperation>>> loads = new List<KeyValuePair<int, KeyValuePair<string, AsyncOperation>>>();
         static List<string> levels = new List<string>();
         static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         const BindingFlags Declared = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
@@ -38,12 +38,6 @@ namespace UnityEngine
         public static void Frame()
         {
             frame++;
-            foreach (var load in loads.ToArray())
-            {
-                loads.Remove(load);
-                LoadLevel(load.Key);
-                load.Value.isDone = true;
-            }
             List<MonoBehaviour> waiting;
             while ((waiting = Running().Where(b => !b.started).ToList()).Count > 0)
                 foreach (MonoBehaviour b in waiting)
@@ -65,6 +59,12 @@ namespace UnityEngine
             foreach (var d in destroys.ToArray())
                 if (Time.time >= d.Value - Epsilon) { destroys.Remove(d); DestroyNow(d.Key); }
             Networking.Transport.Deliver();
+            foreach (var load in loads.Where(l => l.Key < frame).ToList())
+            {
+                loads.Remove(load);
+                LoadLevel(load.Value.Key);
+                load.Value.Value.isDone = true;
+            }
         }
 
         /// <summary>Empties the scene, time and network for the next run.</summary>
@@ -102,6 +102,14 @@ namespace UnityEngine
             catch (TargetInvocationException e) { Debug.LogError(e.InnerException); }
         }
 
+        /// <summary>Awake runs once, when the behaviour is first on an active object in the scene.</summary>
+        internal static void Wake(Component c)
+        {
+            if (!(c is MonoBehaviour b) || b.awoken) return;
+            b.awoken = true;
+            Send(b, "Awake");
+        }
+
         internal static bool Step(Coroutine co)
         {
             try { if (!co.routine.MoveNext()) return false; }
@@ -128,7 +136,7 @@ namespace UnityEngine
             obj.destroyed = true;
         }
 
-        internal static void LoadAsync(string name, AsyncOperation op) { loads.Add(new KeyValuePair<string, AsyncOperation>(name, op)); }
+        internal static void LoadAsync(string name, AsyncOperation op) { loads.Add(new KeyValuePair<int, KeyValuePair<string, AsyncOperation>>(frame, new KeyValuePair<string, AsyncOperation>(name, op))); }
 
         internal static void LoadLevel(string name)
         {
@@ -166,7 +174,7 @@ namespace UnityEngine
                 if (o is Component c && !(c is Transform)) Remap(c, map);
             foreach (GameObject g in map.Values.OfType<GameObject>().ToList())
                 if (g.activeInHierarchy)
-                    foreach (Component c in g.components.ToArray()) Send(c, "Awake");
+                    foreach (Component c in g.components.ToArray()) Wake(c);
             return root;
         }
 
@@ -182,7 +190,7 @@ namespace UnityEngine
                 if (!c || c is Transform) continue;
                 var copy = (Component)c.ShallowCopy();
                 copy.Attach(go);
-                if (copy is MonoBehaviour b) b.started = false;
+                if (copy is MonoBehaviour b) b.awoken = b.started = false;
                 go.components.Add(copy);
                 map[c] = copy;
             }
