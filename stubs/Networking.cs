@@ -95,8 +95,6 @@ namespace UnityEngine.Networking
 
     public class NetworkConnection
     {
-        static int nextId;
-        public int connectionId = ++nextId;
         public bool isReady;
         public List<PlayerController> playerControllers = new List<PlayerController>();
         internal NetworkConnection peer;

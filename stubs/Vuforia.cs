@@ -19,15 +19,15 @@ namespace Vuforia
         List<ITrackableEventHandler> handlers = new List<ITrackableEventHandler>();
 
         public string TrackableName { get { return name; } }
-        public Status CurrentStatus { get; private set; } = Status.NOT_FOUND;
+        Status status = Status.NOT_FOUND;
 
         public void RegisterTrackableEventHandler(ITrackableEventHandler handler) { handlers.Add(handler); }
 
         /// <summary>The device's tracker reports a new status; each registered handler hears of it.</summary>
         public void SetStatus(Status status)
         {
-            Status previous = CurrentStatus;
-            CurrentStatus = status;
+            Status previous = this.status;
+            this.status = status;
             foreach (ITrackableEventHandler h in handlers.ToArray()) h.OnTrackableStateChanged(previous, status);
         }
     }

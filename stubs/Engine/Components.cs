@@ -53,7 +53,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public float distance;
-        public Vector3 point;
         public Collider collider;
     }
 
@@ -78,7 +77,7 @@ namespace UnityEngine
                 if (cc <= 0 || disc < 0) continue;
                 float t = -b - (float)Math.Sqrt(disc);
                 if (t >= 0 && t <= maxDistance && t < hitInfo.distance)
-                    hitInfo = new RaycastHit { distance = t, point = ray.GetPoint(t), collider = c };
+                    hitInfo = new RaycastHit { distance = t, collider = c };
             }
             return hitInfo.collider != null;
         }

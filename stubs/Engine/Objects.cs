@@ -34,11 +34,8 @@ namespace UnityEngine
             GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
             if (go) go.kept = true;
         }
-        public static Object Instantiate(Object original) { return PlayerLoop.Copy((original as Component)?.gameObject ?? (GameObject)original, null, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return PlayerLoop.Copy((original as Component)?.gameObject ?? (GameObject)original, position, rotation);
-        }
+        public static Object Instantiate(Object original) { return PlayerLoop.Copy((GameObject)original, null, null); }
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return PlayerLoop.Copy((GameObject)original, position, rotation); }
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object
         {
@@ -168,7 +165,6 @@ namespace UnityEngine
         internal List<Transform> children = new List<Transform>();
 
         public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
-        public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
         public Vector3 localScale { get { return localScl; } set { localScl = value; } }
         public Vector3 lossyScale { get { return parentTransform == null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }

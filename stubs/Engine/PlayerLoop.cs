@@ -167,8 +167,8 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject root = Clone(original, map);
             root.name = original.name + "(Clone)";
-            root.transform.localPosition = position ?? original.transform.position;
-            root.transform.localRotation = rotation ?? original.transform.rotation;
+            root.transform.position = position ?? original.transform.position;
+            root.transform.rotation = rotation ?? original.transform.rotation;
             root.transform.localScale = original.transform.lossyScale;
             foreach (Object o in map.Values)
                 if (o is Component c && !(c is Transform)) Remap(c, map);
