@@ -255,9 +255,8 @@ namespace UnityEngine.Networking
     {
         public static List<PlayerController> localPlayers = new List<PlayerController>();
         static NetworkConnection readyConnection;
-        static List<GameObject> prefabs = new List<GameObject>();
-
-        public static void RegisterPrefab(GameObject prefab) { if (!prefabs.Contains(prefab)) prefabs.Add(prefab); }
+        // One process: the server's objects are the client's, so no prefab needs registering to spawn.
+        public static void RegisterPrefab(GameObject prefab) { }
 
         public static bool Ready(NetworkConnection conn)
         {
