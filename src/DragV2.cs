@@ -61,9 +61,8 @@ public class DragV2 : MonoBehaviour {
     {
         RaycastHit hit;
 
-        // Release happens once the path to either entry reports a hit within 20 units. The purple
-        // test replaces the green hit only when the green cast finds nothing.
-        if (Physics.Linecast(carriedObject.transform.position, GameObject.FindGameObjectWithTag("Green Entry").transform.position, out hit) || Physics.Linecast(carriedObject.transform.position, GameObject.FindGameObjectWithTag("Purple Entry").transform.position, out hit))
+        // Release happens once the path to either entry reports a hit within 20 units.
+        if (Physics.Linecast(carriedObject.transform.position, GameObject.FindGameObjectWithTag("Green Entry").transform.position, out hit) && hit.distance < 20 || Physics.Linecast(carriedObject.transform.position, GameObject.FindGameObjectWithTag("Purple Entry").transform.position, out hit))
         {
             if (hit.distance < 20)
             {

@@ -56,7 +56,8 @@ public class MyNetMan : NetworkManager
     // Create a local client and connect to the local server
     public override NetworkClient StartHost()
     {
-        return base.StartHost();
+        StartServer();
+        return base.StartClient();
     }
 
    /// <summary>

@@ -117,8 +117,10 @@ namespace UnityEngine.Networking
 
         internal void Receive(short msgType, byte[] data)
         {
-            if (handlers.TryGetValue(msgType, out NetworkMessageDelegate handler))
-                handler(new NetworkMessage { msgType = msgType, conn = this, reader = new NetworkReader(data) });
+            if (!handlers.TryGetValue(msgType, out NetworkMessageDelegate handler)) return;
+            // The engine logs what a handler throws and goes on with the other messages.
+            try { handler(new NetworkMessage { msgType = msgType, conn = this, reader = new NetworkReader(data) }); }
+            catch (Exception e) { Debug.LogError(e); }
         }
 
         /// <summary>Closes this end; the other end hears Disconnect in the next frame.</summary>

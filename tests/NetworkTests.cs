@@ -35,15 +35,17 @@ public class NetworkTests : Scene
         return display;
     }
 
-    [Fact]
-    public void LobbyActsOnTheButtonsAndFreesSeats()
+    [Theory]
+    [InlineData(MyNetMan.modes.server)]
+    [InlineData(MyNetMan.modes.host)]
+    public void LobbyActsOnTheButtonsAndFreesSeats(MyNetMan.modes mode)
     {
         Add<Timer>("Timer");
         var panels = Add<GameControllerNet>("Panels");
         panels.startPanel = Make("Start");
         panels.endPanel = Make("End");
         SlotDisplay display = Playing();
-        Manager("Lobby", MyNetMan.modes.server);
+        Manager("Lobby", mode);
         Frames(1);
         NetworkClient phone = Phone(7777);
         phone.Send(MyNetMan.LobbyMsgId, new MyNetMan.MyMsg { type = "event", value = "no_such_button" });

@@ -328,6 +328,12 @@ public class TableTests : Scene
         Frames(100);
         Assert.False(body.useGravity);
         Assert.Equal(5, box.transform.position.z, 1);
+        GameObject.Find("Purple").transform.position = new Vector3(10, 0, 5);
+        Frames(1);
+        Assert.True(body.useGravity);
+        GameObject.Find("Purple").transform.position = new Vector3(0, 0, 200);
+        Frames(2);
+        Assert.False(body.useGravity);
         GameObject.Find("Green").transform.position = new Vector3(0, 0, 15);
         Frames(1);
         Assert.True(body.useGravity);
