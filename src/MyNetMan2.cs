@@ -369,6 +369,7 @@ public class MyNetMan2 : MonoBehaviour {
     {
         if (LogFilter.logDebug) { Debug.Log("NetMan:OnServerAddPlayerMessageInternal"); }
 
+        netMsg.ReadMessage(s_AddPlayerMessage);
         OnServerAddPlayer(netMsg.conn, s_AddPlayerMessage.playerControllerId);
     }
 

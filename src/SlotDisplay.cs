@@ -209,7 +209,7 @@ public class SlotDisplay : NetworkBehaviour {
                         mState = MatchingState.waiting_top;
                     }
                 } else if (!(northDisplayText == string.Empty)) {
-                    if (FreeSlotExists()) {
+                    if (FreeSlotEW()) {
                         mainGraphicState = "free_slot_blink_ew";
                         mainPanelState = "free_slot";
                         mState = MatchingState.freeslot_ew;
@@ -235,7 +235,7 @@ public class SlotDisplay : NetworkBehaviour {
                         mState = MatchingState.waiting_bottom;
                     }
                 } else if (!(southDisplayText == string.Empty)) {
-                    if (FreeSlotExists()) {
+                    if (FreeSlotEW()) {
                         mainGraphicState = "free_slot_blink_ew";
                         mainPanelState = "free_slot";
                         mState = MatchingState.freeslot_ew;
@@ -261,7 +261,7 @@ public class SlotDisplay : NetworkBehaviour {
                         mState = MatchingState.waiting_right;
                     }
                 } else if (!(eastDisplayText == string.Empty)) {
-                    if (FreeSlotExists()) {
+                    if (FreeSlotNS()) {
                         mainGraphicState = "free_slot_blink_ns";
                         mainPanelState = "free_slot";
                         mState = MatchingState.freeslot_ns;
@@ -287,7 +287,7 @@ public class SlotDisplay : NetworkBehaviour {
                         mState = MatchingState.waiting_left;
                     }
                 } else if (!(westDisplayText == string.Empty)) {
-                    if (FreeSlotExists()) {
+                    if (FreeSlotNS()) {
                         mainGraphicState = "free_slot_blink_ns";
                         mainPanelState = "free_slot";
                         mState = MatchingState.freeslot_ns;

@@ -149,6 +149,14 @@ public class SlotTests : Scene
         Assert.Equal(new[] { "crowded", "crowded_bg", "textCrowded", "" }, Shown(display));
         Assert.Equal(string.Empty, display.GetLocalPlayerZone());
         Assert.Equal("phone-9", display.GetLocalZoneDisplay());
+        // Only the free slots on the other axis count: the side opposite a taken one is no way out.
+        Show(display, "phone-9", "", "c", "d");
+        Assert.Equal("crowded", Shown(display)[0]);
+        var player = GameObject.Find("Player").GetComponent<QueuePlayerController>();
+        player.zone = "east";
+        Show(display, "a", "b", "phone-9", "");
+        Assert.Equal("crowded", Shown(display)[0]);
+        player.zone = "north";
 
         Show(display, "phone-1", "phone-2", "", "");
         Assert.True(display.mainPanel.gameObject.activeSelf);

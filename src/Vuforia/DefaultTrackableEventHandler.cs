@@ -72,8 +72,9 @@ namespace Vuforia
             }
             Debug.Log("Trackable " + mTrackableBehaviour.TrackableName + " found");
 
-            // Sends the pose now, then every UpdatePeriod seconds; CancelInvoke in OnTrackingLost
-            // stops every repeat under this name.
+            // Sends the pose now, then every UpdatePeriod seconds; a found state that follows
+            // another found state restarts the one repeat, and OnTrackingLost stops it.
+            CancelInvoke("OnTrackingFoundWithTransform");
             InvokeRepeating("OnTrackingFoundWithTransform", 0, TrackerInfo.Instance.UpdatePeriod);
 
         }
