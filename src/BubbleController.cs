@@ -150,8 +150,8 @@ public class BubbleController : MonoBehaviour {
 		// Pulling too far away breaks the tag: the cursor's link is cleared and the bubble returns
 		// home.
 		if (distToController > dropThreshold) {
-			TagBubble bubbleController = controller.GetComponent<TagBubble>();
-			bubbleController.taggedBubble = null;
+			TagBubble tagBubble = controller.GetComponent<TagBubble>();
+			tagBubble.taggedBubble = null;
 			controller = null;
 			dropped = true; 
 			CursorManager.singleton.SwitchState(CursorManager.CursorStates.neutral);

@@ -16,7 +16,7 @@ public class RotateGame : MonoBehaviour {
 	public void RotateInit () {
 		startZone = GameObject.Find ("PlayerInput").GetComponent<NetworkInput> ().GetZone ();
 		int angle;
-		if (StartZoneDebug.dp.TryGetValue (startZone, out angle)) {
+		if (StartZoneDebug.zoneAngles.TryGetValue (startZone, out angle)) {
 			transform.rotation = Quaternion.AngleAxis (angle, Vector3.up) * transform.rotation;
 		}
 	}

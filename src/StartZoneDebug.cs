@@ -41,7 +41,7 @@ public class StartZoneDebug : MonoBehaviour {
         }
     }
 
-    public static Dictionary<string, int> dp = new Dictionary<string, int> {
+    public static Dictionary<string, int> zoneAngles = new Dictionary<string, int> {
         {"north", 0},
         {"east", 90},
         {"south", 180},
