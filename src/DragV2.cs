@@ -36,9 +36,6 @@ public class DragV2 : MonoBehaviour {
 
     void pickup()
     {
-        int x = Screen.width / 2;
-        int y = Screen.height / 2;
-
         // Casts from the viewport centre, so pickup always aims at screen centre. Hits at 400
         // units or more are ignored.
         Ray ray = Camera.main.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0f));

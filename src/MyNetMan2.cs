@@ -100,7 +100,7 @@ public class MyNetMan2 : MonoBehaviour {
             connectionConfig.Channels.Clear();
             foreach (var ch in channels)
             {
-                int channelId = this.connectionConfig.AddChannel(ch);
+                this.connectionConfig.AddChannel(ch);
             }
             NetworkServer.Configure(connectionConfig, this.maxConnections);
         }
@@ -177,7 +177,7 @@ public class MyNetMan2 : MonoBehaviour {
             connectionConfig.Channels.Clear();
             foreach (var ch in channels)
             {
-                int channelId = this.connectionConfig.AddChannel(ch);
+                this.connectionConfig.AddChannel(ch);
             }
             client.Configure(connectionConfig, this.maxConnections);
         }

@@ -39,9 +39,6 @@ public class NetworkInput : MonoBehaviour
     /// </summary>
     void DefineZeroPlane()
     {
-        GameObject enter_position = GameObject.Find("ImageTarget");
-        Transform dedalTargetPos = enter_position.transform;
-        
         GameObject imageTarget = GameObject.Find("ImageTarget");
         Transform imageTargetPos = imageTarget.transform;
  
@@ -52,7 +49,7 @@ public class NetworkInput : MonoBehaviour
         DebugPlane(Vector3.up, imageTarget.transform.position);
 
         //Делаем метку родительским объектом
-        gameObject.transform.parent = dedalTargetPos;
+        gameObject.transform.parent = imageTargetPos;
     }
 
     void testingPlane()

@@ -106,12 +106,11 @@ public class SlotFilling : MonoBehaviour {
         mPlayers = FilterPlayersByZone(mPlayers, z);
         GameObject result = null;
         if (target != null && mPlayers.Length > 0) {
-            float closestPlayer = System.Single.PositiveInfinity;
+            float closestPlayer = float.PositiveInfinity;
             for (int i = 0; i < mPlayers.Length; i++) {
-                bool isTracking = false;
                 // The tracking flag is one static value, so it includes or excludes all candidates
                 // together.
-                isTracking = DefaultTrackableEventHandler.isTracking;
+                bool isTracking = DefaultTrackableEventHandler.isTracking;
                 if (isTracking) { //only players tracked
                     float dist = Vector3.Distance(mPlayers[i].transform.position, target.transform.position);
                     if (dist < closestPlayer) {
